@@ -78,7 +78,7 @@ Y=-1;verticalLayer.Maximum=b.H-1;layer.Maximum=b.H-1;SetLayer(0);FillSections();
 /// <summary>
 /// A steady colour per block name, from a hash of the name.
 /// </summary>
-static Color ColorFor(string name){uint h=2166136261;foreach(char c in name)h=(h^c)*16777619;double hue=h%360/60.0,s=0.35+(h>>9)%30/100.0,v=0.55+(h>>17)%35/100.0,f=hue-Math.Floor(hue);int p=(int)(255*v*(1-s)),q=(int)(255*v*(1-s*f)),t=(int)(255*v*(1-s*(1-f))),m=(int)(255*v);switch((int)hue){case 0:return Color.FromArgb(m,t,p);case 1:return Color.FromArgb(q,m,p);case 2:return Color.FromArgb(p,m,t);case 3:return Color.FromArgb(p,q,m);case 4:return Color.FromArgb(t,p,m);default:return Color.FromArgb(m,p,q);}}
+static Color ColorFor(string name){uint h=2166136261;foreach(char c in name)h=(h^c)*16777619;double hue=h%360/60.0,s=0.25+(h>>9)%25/100.0,v=0.5+(h>>17)%30/100.0,f=hue-Math.Floor(hue);int p=(int)(255*v*(1-s)),q=(int)(255*v*(1-s*f)),t=(int)(255*v*(1-s*(1-f))),m=(int)(255*v);switch((int)hue){case 0:return Color.FromArgb(m,t,p);case 1:return Color.FromArgb(q,m,p);case 2:return Color.FromArgb(p,m,t);case 3:return Color.FromArgb(p,q,m);case 4:return Color.FromArgb(t,p,m);default:return Color.FromArgb(m,p,q);}}
 void Write(){state.Done=checkedBlocks.OrderBy(i=>i).ToArray();Directory.CreateDirectory(DataFolder);File.WriteAllText(stateFile,json.Serialize(state));}
 /// <summary>
 /// Writes the state. A change of done cells since the last save becomes one undo step.

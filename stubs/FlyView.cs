@@ -67,7 +67,7 @@ internal class FlyView : Control
             new { Shade = 0.8, Corners = new[] { new[] { b.X, b.Y, b.Z }, new[] { b.X + b.W, b.Y, b.Z }, new[] { b.X + b.W, b.Y + b.H, b.Z }, new[] { b.X, b.Y + b.H, b.Z } }, Color = Colors[i] },
             new { Shade = 0.6, Corners = new[] { new[] { b.X, b.Y, b.Z }, new[] { b.X, b.Y, b.Z + b.D }, new[] { b.X, b.Y + b.H, b.Z + b.D }, new[] { b.X, b.Y + b.H, b.Z } }, Color = Colors[i] },
             new { Shade = 0.6, Corners = new[] { new[] { b.X + b.W, b.Y, b.Z }, new[] { b.X + b.W, b.Y, b.Z + b.D }, new[] { b.X + b.W, b.Y + b.H, b.Z + b.D }, new[] { b.X + b.W, b.Y + b.H, b.Z } }, Color = Colors[i] },
-        }).Select(f => new { f.Shade, f.Color, Points = f.Corners.Select(c => project(c[0], c[1], c[2])).ToArray() }).OrderByDescending(f => f.Points.Average(p => p[2]));
+        }).Select(f => new { f.Shade, f.Color, Points = f.Corners.Select(c => project(c[0], c[1], c[2])).ToArray() }).OrderBy(f => f.Points.Average(p => p[2]));
         foreach (var f in faces)
             using (var fill = new SolidBrush(Color.FromArgb(f.Color.A, (int)(f.Color.R * f.Shade), (int)(f.Color.G * f.Shade), (int)(f.Color.B * f.Shade))))
                 e.Graphics.FillPolygon(fill, f.Points.Select(p => new PointF((float)p[0], (float)p[1])).ToArray());

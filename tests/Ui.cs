@@ -50,6 +50,13 @@ static class Ui
         timer.Start();
     }
 
+    /// <summary>Chooses a tool in the tools dialog, as a person does.</summary>
+    public static void Tool(Desk desk, string group, string title)
+    {
+        Next("Tools", f => { Click(f, group); Click(f, title); });
+        desk.ShowTools();
+    }
+
     public static void Until(Func<bool> done)
     {
         var clock = Stopwatch.StartNew();
