@@ -8,7 +8,9 @@ using System.Windows.Forms;
 
 internal class FlyView : Control
 {
-    public CameraData Camera = new CameraData();
+    private CameraData camera = new CameraData();
+    /// <summary>Setting the camera takes a copy, so turning the view never changes a saved bookmark.</summary>
+    public CameraData Camera { get { return camera; } set { camera = value.Copy(); Invalidate(); } }
     public ShapeBox[] Boxes = new ShapeBox[0];
     public Color[] Colors = new Color[0];
 
