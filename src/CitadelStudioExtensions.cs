@@ -54,7 +54,7 @@ class StudioNumber:UserControl{ TextBox edit=new TextBox();StudioArrow up=new St
 /// <summary>
 /// The notification is queued with BeginInvoke so the list's state has settled before listeners
 /// read TopIndex; the flag keeps only one notification queued at a time. The reentrancy guard stops
-/// a listener's own scrolling from recursing. The native vertical scrollbar is hidden on every
+/// a listener's own scrolling from recursing. On Windows the native vertical scrollbar is hidden on every
 /// notification.
 /// </summary>
 class StudioListBox:ListBox { [DllImport("user32.dll")]static extern bool ShowScrollBar(IntPtr hwnd,int bar,bool show); public event EventHandler ScrollPositionChanged; bool notifying,notifyQueued; void NotifyScroll(){if(notifying||!IsHandleCreated)return;notifying=true;try{if(Environment.OSVersion.Platform==PlatformID.Win32NT)ShowScrollBar(Handle,1,false);if(ScrollPositionChanged!=null)ScrollPositionChanged(this,EventArgs.Empty);}finally{notifying=false;}} protected override void WndProc(ref Message m){base.WndProc(ref m);if(m.Msg==0x180||m.Msg==0x181||m.Msg==0x182||m.Msg==0x184){if(!notifyQueued&&IsHandleCreated&&!IsDisposed){notifyQueued=true;BeginInvoke(new Action(delegate{notifyQueued=false;if(!IsDisposed)NotifyScroll();}));}return;}if(m.Msg==0x115||m.Msg==0x20A||m.Msg==0x100||m.Msg==0x197||m.Msg==0x05)NotifyScroll();} protected override void OnHandleCreated(EventArgs e){base.OnHandleCreated(e);NotifyScroll();} protected override void OnSelectedIndexChanged(EventArgs e){base.OnSelectedIndexChanged(e);NotifyScroll();}}
