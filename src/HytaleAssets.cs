@@ -64,8 +64,8 @@ static class HytaleAssets {
   public static HytaleMatch Match(string source,string chosenId){
     HytaleBlock chosen=chosenId==null?null:Blocks.FirstOrDefault(b=>b.Id==chosenId);
     if(chosen!=null)return new HytaleMatch{Block=chosen,UserChosen=true,Reason="Saved for this build."};
-    string[] words=Words(source);
-    var best=Blocks.Where(b=>Compatible(source,b)).Select(b=>new{Block=b,Shared=Words(b.Id).Intersect(words).ToArray()}).Where(c=>c.Shared.Length>0).OrderByDescending(c=>c.Shared.Length).ThenBy(c=>Words(c.Block.Id).Length).FirstOrDefault();
+    string[] words=Words(source);string category=SourceCategory(source);
+    var best=Blocks.Where(b=>TargetCategory(b)==category).Select(b=>new{Block=b,Shared=Words(b.Id).Intersect(words).ToArray()}).Where(c=>c.Shared.Length>0).OrderByDescending(c=>c.Shared.Length).ThenBy(c=>Words(c.Block.Id).Length).FirstOrDefault();
     if(best==null)return new HytaleMatch{Reason="No Hytale block of the same type shares a word of its name."};
     bool all=words.All(best.Shared.Contains);
     return new HytaleMatch{Block=best.Block,NeedsReview=!all,Reason=all?"Every word of the name matches.":"Shares “"+string.Join(" ",best.Shared)+"” with the source name."};
