@@ -17,7 +17,7 @@ internal partial class Desk : Form{
 private sealed partial class bh{public Desk uz;public StudioListBox list;public Label detail;public Action populate;}
 internal static bool Testing;
 internal readonly JavaScriptSerializer json=new JavaScriptSerializer{MaxJsonLength=int.MaxValue};
-internal Build b;internal BuildState state=new BuildState();internal HashSet<int> checkedBlocks=new HashSet<int>();HashSet<int> savedDone=new HashSet<int>();readonly Stack<HashSet<int>> undoSteps=new Stack<HashSet<int>>(),redoSteps=new Stack<HashSet<int>>();string stateFile;
+internal Build build;internal BuildState state=new BuildState();internal HashSet<int> checkedBlocks=new HashSet<int>();HashSet<int> savedDone=new HashSet<int>();readonly Stack<HashSet<int>> undoSteps=new Stack<HashSet<int>>(),redoSteps=new Stack<HashSet<int>>();string stateFile;
 internal int Y,rotation;int solidCount;internal int[] groups;string[] groupNames;Color[] colors;BlockShape[] shapes;
 internal HashSet<int> toolSelection=new HashSet<int>();internal bool toolBusy;internal BuildSection section;internal string tool;Point? toolAnchor;internal int[] focus;bool listingSections;
 internal HytaleMatch[] hytaleMatches=new HytaleMatch[0];
@@ -44,7 +44,7 @@ quickView=new StudioIconButton{Glyph="cube",AccessibleName="3D view on or off"};
 Controls.AddRange(new Control[]{view,fly,right,status,filter,summary,header,top});mode.SelectedIndex=0;
 KeyDown+=UndoKeys;
 LoadUpdateSettings();var startup=new StartupCheck{delay=new Timer{Interval=4000},desk=this};startup.delay.Tick+=startup.Tick;FormClosed+=startup.Closed;startup.delay.Start();
-Shown+=(s,e)=>{if(b==null&&!Testing)ShowStartGuide();};}
+Shown+=(s,e)=>{if(build==null&&!Testing)ShowStartGuide();};}
 internal void UndoKeys(object s,KeyEventArgs e){if(e.Control&&(e.KeyCode==Keys.Z||e.KeyCode==Keys.Y)){Guard(new UndoKey{e=e,desk=this}.Run);e.SuppressKeyPress=true;}}
 internal void Guard(Action action){try{action();}catch(Exception e){MessageBox.Show(this,e.Message,"Desk",MessageBoxButtons.OK,MessageBoxIcon.Warning);}}
 static StudioButton AddButton(Control parent,string text,int x,int y,int width,EventHandler click){var button=new StudioButton{Text=text,Bounds=new Rectangle(x,y,width,36)};if(click!=null)button.Click+=click;parent.Controls.Add(button);return button;}
@@ -70,11 +70,11 @@ AddButton(form,"Import",290,236,100,picker.Confirm);form.CancelButton=AddButton(
 /// and region.
 /// </summary>
 void LoadBuild(ImportReply reply,ImportRequest request){byte[] data=File.ReadAllBytes(reply.blocks);if(data.Length!=(long)reply.width*reply.height*reply.length*4)throw new InvalidDataException("Invalid importer response.");var cells=new int[data.Length/4];Buffer.BlockCopy(data,0,cells,0,data.Length);
-b=new Build{W=reply.width,H=reply.height,L=reply.length,Palette=reply.palette,Data=cells};string[] names=b.Palette.Select(p=>p.Split('[')[0]).ToArray();groupNames=names.Distinct().ToArray();groups=names.Select(n=>Array.IndexOf(groupNames,n)).ToArray();colors=names.Select(ColorFor).ToArray();shapes=b.Palette.Select(BlockShape.Read).ToArray();solidCount=cells.Count(b.Solid);
+build=new Build{W=reply.width,H=reply.height,L=reply.length,Palette=reply.palette,Data=cells};string[] names=build.Palette.Select(p=>p.Split('[')[0]).ToArray();groupNames=names.Distinct().ToArray();groups=names.Select(n=>Array.IndexOf(groupNames,n)).ToArray();colors=names.Select(ColorFor).ToArray();shapes=build.Palette.Select(BlockShape.Read).ToArray();solidCount=cells.Count(build.Solid);
 string path=(string)request.request["path"];string key;using(var md5=MD5.Create())key=BitConverter.ToString(md5.ComputeHash(Encoding.UTF8.GetBytes(json.Serialize(request.request)))).Replace("-","").Substring(0,16);stateFile=Path.Combine(DataFolder,Path.GetFileNameWithoutExtension(path)+"-"+key+".json");
-state=File.Exists(stateFile)?json.Deserialize<BuildState>(File.ReadAllText(stateFile)):new BuildState();state.Sections.RemoveAll(s=>!s.Valid(b));checkedBlocks=new HashSet<int>(state.Done.Where(i=>i>=0&&i<cells.Length));savedDone=new HashSet<int>(checkedBlocks);undoSteps.Clear();redoSteps.Clear();
+state=File.Exists(stateFile)?json.Deserialize<BuildState>(File.ReadAllText(stateFile)):new BuildState();state.Sections.RemoveAll(s=>!s.Valid(build));checkedBlocks=new HashSet<int>(state.Done.Where(i=>i>=0&&i<cells.Length));savedDone=new HashSet<int>(checkedBlocks);undoSteps.Clear();redoSteps.Clear();
 title.Text=request.request.ContainsKey("world")?Path.GetFileName((string)request.request["world"])+" · "+request.request["dimension"]:Path.GetFileName(path);section=null;toolSelection=new HashSet<int>();tool=null;toolAnchor=null;focus=null;shownBuild=null;previewPalette=null;Match();
-Y=-1;verticalLayer.Maximum=b.H-1;layer.Maximum=b.H-1;SetLayer(0);FillSections();var render=new MinimapRender{source=b,palette=colors,token=++minimapRequest,desk=this};Task.Run(new Func<Bitmap>(render.Render)).ContinueWith(render.Finished);status.Text="Click a block to mark it done. Ctrl+Z undoes, Ctrl+Y redoes.";}
+Y=-1;verticalLayer.Maximum=build.H-1;layer.Maximum=build.H-1;SetLayer(0);FillSections();var render=new MinimapRender{source=build,palette=colors,token=++minimapRequest,desk=this};Task.Run(new Func<Bitmap>(render.Render)).ContinueWith(render.Finished);status.Text="Click a block to mark it done. Ctrl+Z undoes, Ctrl+Y redoes.";}
 /// <summary>
 /// A steady colour per block name, from a hash of the name.
 /// </summary>
@@ -83,17 +83,17 @@ void Write(){state.Done=checkedBlocks.OrderBy(i=>i).ToArray();Directory.CreateDi
 /// <summary>
 /// Writes the state. A change of done cells since the last save becomes one undo step.
 /// </summary>
-internal void Save(){if(b==null)return;if(!checkedBlocks.SetEquals(savedDone)){undoSteps.Push(savedDone);redoSteps.Clear();savedDone=new HashSet<int>(checkedBlocks);}Write();}
-internal void UndoRedo(bool redo){Stack<HashSet<int>> from=redo?redoSteps:undoSteps;if(b==null||from.Count==0)return;(redo?undoSteps:redoSteps).Push(savedDone);checkedBlocks=from.Pop();savedDone=new HashSet<int>(checkedBlocks);Write();RefreshAll();}
+internal void Save(){if(build==null)return;if(!checkedBlocks.SetEquals(savedDone)){undoSteps.Push(savedDone);redoSteps.Clear();savedDone=new HashSet<int>(checkedBlocks);}Write();}
+internal void UndoRedo(bool redo){Stack<HashSet<int>> from=redo?redoSteps:undoSteps;if(build==null||from.Count==0)return;(redo?undoSteps:redoSteps).Push(savedDone);checkedBlocks=from.Pop();savedDone=new HashSet<int>(checkedBlocks);Write();RefreshAll();}
 internal bool BlockDone(int cell)=>checkedBlocks.Contains(cell);
 internal string LabelFor(int group)=>groupNames[group].Replace("minecraft:","").Replace('_',' ');
 internal bool InSection(int x,int y,int z)=>section==null||section.Contains(x,y,z);
 internal void SetSection(BuildSection s){section=s;listingSections=true;sections.SelectedIndex=s==null?0:sections.Items.IndexOf(s);listingSections=false;shownBuild=null;RefreshAll();}
 void FillSections(){listingSections=true;sections.Items.Clear();sections.Items.Add("Whole build");sections.Items.AddRange(state.Sections.ToArray());sections.SelectedIndex=section==null?0:sections.Items.IndexOf(section);listingSections=false;}
 internal void SetToolSelection(HashSet<int> cells){toolSelection=cells;view.Invalidate();}
-internal void SetLayer(int y){if(b==null)return;y=Math.Max(0,Math.Min(b.H-1,y));bool changed=y!=Y;Y=y;verticalLayer.Value=y;layer.Value=y;if(changed)RefreshAll();}
+internal void SetLayer(int y){if(build==null)return;y=Math.Max(0,Math.Min(build.H-1,y));bool changed=y!=Y;Y=y;verticalLayer.Value=y;layer.Value=y;if(changed)RefreshAll();}
 internal void FocusCell(int x,int y,int z){focus=new[]{x,y,z};mode.SelectedIndex=0;SetLayer(y);RefreshAll();}
-internal void RefreshAll(){if(b!=null)summaryText.Text=b.W+" × "+b.H+" × "+b.L+" · layer "+Y+" · "+checkedBlocks.Count.ToString("N0")+" of "+solidCount.ToString("N0")+" blocks done";view.Invalidate();minimap.Invalidate();if(mode.SelectedIndex==3)Update3D();}
+internal void RefreshAll(){if(build!=null)summaryText.Text=build.W+" × "+build.H+" × "+build.L+" · layer "+Y+" · "+checkedBlocks.Count.ToString("N0")+" of "+solidCount.ToString("N0")+" blocks done";view.Invalidate();minimap.Invalidate();if(mode.SelectedIndex==3)Update3D();}
 void ModeChanged(){bool threeD=mode.SelectedIndex==3;fly.Visible=threeD;view.Visible=!threeD;quickView.Active=threeD;quickView.Invalidate();for(int i=0;i<modeButtons.Length;i++){modeButtons[i].Active=i==mode.SelectedIndex;modeButtons[i].Invalidate();}if(threeD){Update3D();fly.Focus();}view.Invalidate();}
 void ChooseTool(string name,string hint){tool=name;toolAnchor=null;if(mode.SelectedIndex==3)mode.SelectedIndex=0;status.Text=hint;}
 internal string Prompt(string title,string value){using(var form=new StudioDialog{Text=title,ClientSize=new Size(420,120)}){var box=new TextBox{Text=value,Bounds=new Rectangle(16,16,388,28)};form.Controls.Add(box);form.AcceptButton=AddButton(form,"OK",194,68,100,null);form.AcceptButton.DialogResult=DialogResult.OK;form.CancelButton=AddButton(form,"Cancel",304,68,100,null);form.CancelButton.DialogResult=DialogResult.Cancel;return form.ShowDialog(this)==DialogResult.OK?box.Text:null;}}

@@ -13,8 +13,8 @@ private sealed partial class bh{
 /// Each item holds a palette index. The name drops the state suffix and the "minecraft:" prefix,
 /// and underscores become spaces. A block with no icon falls back to a rendered image.
 /// </summary>
-public void DrawMatch(object s,DrawItemEventArgs e){if(e.Index<0)return;int index=(int)list.Items[e.Index];HytaleMatch match=uz.hytaleMatches[index];MatchConfidence confidence=MatchConfidence.Assess(uz.b.Palette[index],match);using(var fill=new SolidBrush((e.State&DrawItemState.Selected)!=0?Color.FromArgb(32,60,66):StudioTheme.Card))e.Graphics.FillRectangle(fill,e.Bounds);if(match!=null&&match.Block!=null){Bitmap icon=HytaleAssets.IconFor(match.Block)??HytaleAssets.ImageFor(match.Block,2,false);if(icon!=null)e.Graphics.DrawImage(icon,new Rectangle(e.Bounds.X+12,e.Bounds.Y+10,62,62));}int left=e.Bounds.X+88,width=e.Bounds.Width-104;string name=uz.b.Palette[index].Split('[')[0].Replace("minecraft:","").Replace('_',' ');TextRenderer.DrawText(e.Graphics,name+"  →  "+(match!=null&&match.Block!=null?match.Block.Name:"Choose a block"),uz.Font,new Rectangle(left,e.Bounds.Y+11,width,25),StudioTheme.Text,TextFormatFlags.EndEllipsis);TextRenderer.DrawText(e.Graphics,confidence.Label,uz.Font,new Rectangle(left,e.Bounds.Y+43,width,26),confidence.Color,TextFormatFlags.EndEllipsis);}
-public void ShowMatchDetail(object s,EventArgs e){if(list.SelectedIndex<0)return;int index=(int)list.SelectedItem;detail.Text=MatchConfidence.Assess(uz.b.Palette[index],uz.hytaleMatches[index]).Detail;}
+public void DrawMatch(object s,DrawItemEventArgs e){if(e.Index<0)return;int index=(int)list.Items[e.Index];HytaleMatch match=uz.hytaleMatches[index];MatchConfidence confidence=MatchConfidence.Assess(uz.build.Palette[index],match);using(var fill=new SolidBrush((e.State&DrawItemState.Selected)!=0?Color.FromArgb(32,60,66):StudioTheme.Card))e.Graphics.FillRectangle(fill,e.Bounds);if(match!=null&&match.Block!=null){Bitmap icon=HytaleAssets.IconFor(match.Block)??HytaleAssets.ImageFor(match.Block,2,false);if(icon!=null)e.Graphics.DrawImage(icon,new Rectangle(e.Bounds.X+12,e.Bounds.Y+10,62,62));}int left=e.Bounds.X+88,width=e.Bounds.Width-104;string name=uz.build.Palette[index].Split('[')[0].Replace("minecraft:","").Replace('_',' ');TextRenderer.DrawText(e.Graphics,name+"  →  "+(match!=null&&match.Block!=null?match.Block.Name:"Choose a block"),uz.Font,new Rectangle(left,e.Bounds.Y+11,width,25),StudioTheme.Text,TextFormatFlags.EndEllipsis);TextRenderer.DrawText(e.Graphics,confidence.Label,uz.Font,new Rectangle(left,e.Bounds.Y+43,width,26),confidence.Color,TextFormatFlags.EndEllipsis);}
+public void ShowMatchDetail(object s,EventArgs e){if(list.SelectedIndex<0)return;int index=(int)list.SelectedItem;detail.Text=MatchConfidence.Assess(uz.build.Palette[index],uz.hytaleMatches[index]).Detail;}
 public void ChooseMatch(object s,EventArgs e){if(list.SelectedIndex<0)return;uz.ChooseHytaleBlock((int)list.SelectedItem);populate();}
 }
 
@@ -60,7 +60,7 @@ private sealed class VolumeSelection{public Build source;public BuildSection pat
 /// Runs on the UI thread. toolBusy is cleared even when the result is dropped. The selection only
 /// applies if the desk still shows the build the search started from.
 /// </summary>
-public void Finished(Task<HashSet<int>> t){if(desk.IsDisposed||!desk.IsHandleCreated)return;desk.BeginInvoke(new Action(()=>{desk.toolBusy=false;if(!ReferenceEquals(desk.b,source))return;if(t.IsFaulted){desk.status.Text=t.Exception.GetBaseException().Message;return;}desk.SetSection(null);desk.SetToolSelection(t.Result);desk.status.Text=desk.toolSelection.Count.ToString("N0")+" blocks in matching copies selected · identical orientation only";}));}
+public void Finished(Task<HashSet<int>> t){if(desk.IsDisposed||!desk.IsHandleCreated)return;desk.BeginInvoke(new Action(()=>{desk.toolBusy=false;if(!ReferenceEquals(desk.build,source))return;if(t.IsFaulted){desk.status.Text=t.Exception.GetBaseException().Message;return;}desk.SetSection(null);desk.SetToolSelection(t.Result);desk.status.Text=desk.toolSelection.Count.ToString("N0")+" blocks in matching copies selected · identical orientation only";}));}
 public HashSet<int> Find()=>BuildSelection.VolumePattern(source,pattern);
 }
 
@@ -69,7 +69,7 @@ private sealed class CellSelection{public Point point;public int index;public Bu
 /// Same rule as the volume search: the result is dropped if the build changed while the search ran,
 /// and a failure shows the base exception's message.
 /// </summary>
-public void Finished(Task<HashSet<int>> t){if(desk.IsDisposed||!desk.IsHandleCreated)return;desk.BeginInvoke(new Action(()=>{desk.toolBusy=false;if(!ReferenceEquals(desk.b,source))return;if(t.IsFaulted){desk.status.Text=t.Exception.GetBaseException().Message;return;}desk.SetToolSelection(t.Result);desk.status.Text=desk.toolSelection.Count.ToString("N0")+" blocks selected. Build tools → Mark selection completed, or clear selection.";}));}
+public void Finished(Task<HashSet<int>> t){if(desk.IsDisposed||!desk.IsHandleCreated)return;desk.BeginInvoke(new Action(()=>{desk.toolBusy=false;if(!ReferenceEquals(desk.build,source))return;if(t.IsFaulted){desk.status.Text=t.Exception.GetBaseException().Message;return;}desk.SetToolSelection(t.Result);desk.status.Text=desk.toolSelection.Count.ToString("N0")+" blocks selected. Build tools → Mark selection completed, or clear selection.";}));}
 /// <summary>
 /// The "pattern" operation needs anchor to be set, or .Value throws. Any other operation runs a
 /// connected search, in 3D only for "connected3d".
@@ -86,17 +86,17 @@ public void ResizeColumns(object s,EventArgs e)=>list.Columns[2].Width=Math.Max(
 /// index is x + z*W + Y*W*L, so for W=10, L=8, Y=2 and x=3, z=1 it is 3+10+160=173. Rows are
 /// ordered by remaining count, largest first.
 /// </summary>
-public void Populate(){list.Items.Clear();var remaining=new Dictionary<int,int>();var done=new Dictionary<int,int>();for(int z=0;z<desk.b.L;z++)for(int x=0;x<desk.b.W;x++){int cell=x+z*desk.b.W+desk.Y*desk.b.W*desk.b.L;int block=desk.b.Data[cell];if(!desk.b.Solid(block)||!desk.InSection(x,desk.Y,z))continue;int group=desk.groups[block];if(!remaining.ContainsKey(group)){remaining[group]=0;done[group]=0;}if(desk.BlockDone(cell))done[group]++;else remaining[group]++;}foreach(int group in remaining.Keys.OrderByDescending(g=>remaining[g])){var item=new ListViewItem(new[]{desk.LabelFor(group),remaining[group].ToString("N0"),done[group].ToString("N0")});item.Tag=group;list.Items.Add(item);}}
+public void Populate(){list.Items.Clear();var remaining=new Dictionary<int,int>();var done=new Dictionary<int,int>();for(int z=0;z<desk.build.L;z++)for(int x=0;x<desk.build.W;x++){int cell=x+z*desk.build.W+desk.Y*desk.build.W*desk.build.L;int block=desk.build.Data[cell];if(!desk.build.Solid(block)||!desk.InSection(x,desk.Y,z))continue;int group=desk.groups[block];if(!remaining.ContainsKey(group)){remaining[group]=0;done[group]=0;}if(desk.BlockDone(cell))done[group]++;else remaining[group]++;}foreach(int group in remaining.Keys.OrderByDescending(g=>remaining[g])){var item=new ListViewItem(new[]{desk.LabelFor(group),remaining[group].ToString("N0"),done[group].ToString("N0")});item.Tag=group;list.Items.Add(item);}}
 /// <summary>
 /// Scans the flat range of layer Y, from Y*W*L up to (Y+1)*W*L. x is recovered as i%W and z as
 /// i/W%L; with W=10, L=8, i=173 that gives x=3, z=1. Only cells not yet marked done are selected.
 /// </summary>
-public void SelectRemaining(){if(list.SelectedItems.Count==0)return;int group=(int)list.SelectedItems[0].Tag;var cells=new HashSet<int>();for(int i=desk.Y*desk.b.W*desk.b.L;i<(desk.Y+1)*desk.b.W*desk.b.L;i++)if(desk.b.Solid(desk.b.Data[i])&&desk.groups[desk.b.Data[i]]==group&&!desk.BlockDone(i)&&desk.InSection(i%desk.b.W,desk.Y,i/desk.b.W%desk.b.L))cells.Add(i);desk.SetToolSelection(cells);dialog.form.Close();}
+public void SelectRemaining(){if(list.SelectedItems.Count==0)return;int group=(int)list.SelectedItems[0].Tag;var cells=new HashSet<int>();for(int i=desk.Y*desk.build.W*desk.build.L;i<(desk.Y+1)*desk.build.W*desk.build.L;i++)if(desk.build.Solid(desk.build.Data[i])&&desk.groups[desk.build.Data[i]]==group&&!desk.BlockDone(i)&&desk.InSection(i%desk.build.W,desk.Y,i/desk.build.W%desk.build.L))cells.Add(i);desk.SetToolSelection(cells);dialog.form.Close();}
 /// <summary>
 /// Marks every solid cell of the group on this layer, including ones already done. Adding an index
 /// that is already in checkedBlocks changes nothing, since it is a set.
 /// </summary>
-public void MarkDone(){if(list.SelectedItems.Count==0)return;int group=(int)list.SelectedItems[0].Tag;for(int i=desk.Y*desk.b.W*desk.b.L;i<(desk.Y+1)*desk.b.W*desk.b.L;i++)if(desk.b.Solid(desk.b.Data[i])&&desk.groups[desk.b.Data[i]]==group&&desk.InSection(i%desk.b.W,desk.Y,i/desk.b.W%desk.b.L))desk.checkedBlocks.Add(i);desk.Save();desk.RefreshAll();refresh();}
+public void MarkDone(){if(list.SelectedItems.Count==0)return;int group=(int)list.SelectedItems[0].Tag;for(int i=desk.Y*desk.build.W*desk.build.L;i<(desk.Y+1)*desk.build.W*desk.build.L;i++)if(desk.build.Solid(desk.build.Data[i])&&desk.groups[desk.build.Data[i]]==group&&desk.InSection(i%desk.build.W,desk.Y,i/desk.build.W%desk.build.L))desk.checkedBlocks.Add(i);desk.Save();desk.RefreshAll();refresh();}
 }
 
 private sealed class BookmarkDialog{public Form form;}
@@ -116,7 +116,7 @@ private sealed class ReplacementPreview{public HashSet<int> affected;public Stud
 /// <summary>
 /// Matches on the block name before any '[' state suffix.
 /// </summary>
-public bool Affects(int i)=>desk.b.Palette[i]!=null&&replacements.ContainsKey(desk.b.Palette[i].Split('[')[0]);
+public bool Affects(int i)=>desk.build.Palette[i]!=null&&replacements.ContainsKey(desk.build.Palette[i].Split('[')[0]);
 /// <summary>
 /// Clearing shownBuild forces Update3D to rebuild. The camera is kept across the rebuild.
 /// </summary>
@@ -129,7 +129,7 @@ public void DrawAxis(object s,DrawItemEventArgs e){using(var fill=new SolidBrush
 /// Closes instead of applying if the build changed. The camera is saved and restored, because the
 /// 3D rebuild would otherwise reset it.
 /// </summary>
-public void Apply(){if(!ReferenceEquals(desk.b,source)){form.Close();return;}desk.cutEnabled=enabled.Checked;desk.cutAxis=axis.SelectedIndex;desk.cutReverse=reverse.Checked;desk.cutPosition=slider.Value;CameraData camera=desk.fly.Camera;desk.shownBuild=null;desk.Update3D();desk.fly.Camera=camera;}
+public void Apply(){if(!ReferenceEquals(desk.build,source)){form.Close();return;}desk.cutEnabled=enabled.Checked;desk.cutAxis=axis.SelectedIndex;desk.cutReverse=reverse.Checked;desk.cutPosition=slider.Value;CameraData camera=desk.fly.Camera;desk.shownBuild=null;desk.Update3D();desk.fly.Camera=camera;}
 /// <summary>
 /// Restarts the debounce timer, so the cut is applied only once dragging pauses.
 /// </summary>
@@ -147,7 +147,7 @@ public void CloseClicked(object s,EventArgs e)=>form.Close();
 /// <summary>
 /// Applies the final settings on close, but only while the same build is still loaded.
 /// </summary>
-public void Closed(object s,FormClosedEventArgs e){debounce.Stop();debounce.Dispose();if(ReferenceEquals(desk.b,source))desk.Guard(apply);}
+public void Closed(object s,FormClosedEventArgs e){debounce.Stop();debounce.Dispose();if(ReferenceEquals(desk.build,source))desk.Guard(apply);}
 }
 
 private sealed class MinimapRender{public Build source;public Color[] palette;public int token;public Desk desk;
@@ -156,7 +156,7 @@ private sealed class MinimapRender{public Build source;public Color[] palette;pu
 /// replaced, and disposes its bitmap. Only the newest render replaces minimapImage, and the old
 /// image is disposed first.
 /// </summary>
-public void Finished(Task<Bitmap> t){if(t.IsFaulted)return;if(desk.IsDisposed||!desk.IsHandleCreated){t.Result.Dispose();return;}desk.BeginInvoke(new Action(()=>{if(token!=desk.minimapRequest||!ReferenceEquals(desk.b,source)){t.Result.Dispose();return;}if(desk.minimapImage!=null)desk.minimapImage.Dispose();desk.minimapImage=t.Result;desk.minimap.Invalidate();}));}
+public void Finished(Task<Bitmap> t){if(t.IsFaulted)return;if(desk.IsDisposed||!desk.IsHandleCreated){t.Result.Dispose();return;}desk.BeginInvoke(new Action(()=>{if(token!=desk.minimapRequest||!ReferenceEquals(desk.build,source)){t.Result.Dispose();return;}if(desk.minimapImage!=null)desk.minimapImage.Dispose();desk.minimapImage=t.Result;desk.minimap.Invalidate();}));}
 /// <summary>
 /// Draws a top-down 160×146 image. Each pixel maps to a build column, and for W=320, px=5 it reads
 /// x=10. The column is scanned from the top for the first solid block with opacity above zero.
@@ -225,7 +225,7 @@ private sealed class ToolGroups{public ToolHelp hints;public ToolForm window;pub
 /// Old buttons are removed and disposed before rebuilding. Tools that need a build are disabled
 /// when none is loaded.
 /// </summary>
-public void Show(string group){foreach(Control old in list.Controls.Cast<Control>().ToArray()){list.Controls.Remove(old);old.Dispose();}foreach(StudioButton tab in tabs.Controls){tab.Primary=tab.Text==group;tab.Invalidate();}foreach(ToolChoice choice in tools.choices.Where(c=>c.Group==group)){ToolChoice item=choice;var button=new StudioButton{Text=item.Title,Width=480,Height=39,Margin=new Padding(0,0,0,5),Enabled=!item.NeedsBuild||tools.desk.b!=null};hints.help.SetToolTip(button,item.Description);button.AccessibleDescription=item.Description;button.Click+=(s,e)=>{tools.selected=item.Run;window.form.DialogResult=DialogResult.OK;};list.Controls.Add(button);}}
+public void Show(string group){foreach(Control old in list.Controls.Cast<Control>().ToArray()){list.Controls.Remove(old);old.Dispose();}foreach(StudioButton tab in tabs.Controls){tab.Primary=tab.Text==group;tab.Invalidate();}foreach(ToolChoice choice in tools.choices.Where(c=>c.Group==group)){ToolChoice item=choice;var button=new StudioButton{Text=item.Title,Width=480,Height=39,Margin=new Padding(0,0,0,5),Enabled=!item.NeedsBuild||tools.desk.build!=null};hints.help.SetToolTip(button,item.Description);button.AccessibleDescription=item.Description;button.Click+=(s,e)=>{tools.selected=item.Run;window.form.DialogResult=DialogResult.OK;};list.Controls.Add(button);}}
 }
 
 private sealed class ToolGroupTab{public ToolGroups groups;public string group;public void Click(object s,EventArgs e)=>groups.populate(group);}

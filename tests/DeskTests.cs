@@ -24,7 +24,7 @@ public class DeskTests
     {
         using (var desk = Ui.Open("sample.schem"))
         {
-            Assert.Equal(new[] { 6, 3, 5 }, new[] { desk.b.W, desk.b.H, desk.b.L });
+            Assert.Equal(new[] { 6, 3, 5 }, new[] { desk.build.W, desk.build.H, desk.build.L });
             Assert.Contains("6 × 3 × 5", desk.summaryText.Text);
             Assert.Contains("0 of 40 blocks done", desk.summaryText.Text);
             Color stone = Ui.Pixel(desk, Ui.At(desk, 0, 0, 6, 5)), plank = Ui.Pixel(desk, Ui.At(desk, 1, 1, 6, 5));
@@ -54,8 +54,8 @@ public class DeskTests
             });
             desk.Open(Ui.Data("world/level.dat"));
             Assert.Equal(new[] { "world", "minecraft:overworld" }, listed);
-            Assert.Equal(new[] { 4, 2, 4 }, new[] { desk.b.W, desk.b.H, desk.b.L });
-            Assert.Equal("minecraft:oak_stairs[facing=north,half=bottom,shape=straight,waterlogged=false]", desk.b.Palette[desk.b.At(2, 1, 2)]);
+            Assert.Equal(new[] { 4, 2, 4 }, new[] { desk.build.W, desk.build.H, desk.build.L });
+            Assert.Equal("minecraft:oak_stairs[facing=north,half=bottom,shape=straight,waterlogged=false]", desk.build.Palette[desk.build.At(2, 1, 2)]);
         }
     }
 
@@ -76,7 +76,7 @@ public class DeskTests
             });
             desk.Open(Ui.Data("world/level.dat"));
             Assert.True(refused);
-            Assert.Null(desk.b);
+            Assert.Null(desk.build);
         }
     }
 
@@ -90,7 +90,7 @@ public class DeskTests
             Assert.Equal("The file is not NBT data.", Assert.Throws<InvalidDataException>(() => desk.Open(bad)).Message);
             Ui.Next("Importing", f => Ui.Click(f, "Cancel"));
             desk.Open(Ui.Copy("sample.schem"));
-            Assert.Null(desk.b);
+            Assert.Null(desk.build);
         }
     }
 

@@ -88,7 +88,7 @@ static class Ui
         return new Point((int)((desk.view.Width - cell * gw) / 2 + (u + .5f) * cell), (int)((desk.view.Height - cell * gl) / 2 + (v + .5f) * cell));
     }
 
-    public static void Click(Desk desk, int x, int z) => desk.ClickPlan(At(desk, x, z, desk.b.W, desk.b.L));
+    public static void Click(Desk desk, int x, int z) => desk.ClickPlan(At(desk, x, z, desk.build.W, desk.build.L));
 
     public static Color Pixel(Desk desk, Point p)
     {
