@@ -14,7 +14,7 @@ using System.Windows.Forms;
 static class Program{[STAThread]static void Main(){Application.Run(new Desk());}}
 
 internal partial class Desk : Form{
-private sealed partial class bh{public Desk uz;public StudioListBox list;public Label detail;public Action populate;}
+private sealed partial class HytaleMatchList{public Desk desk;public StudioListBox list;public Label detail;public Action populate;}
 internal static bool Testing;
 internal readonly JavaScriptSerializer json=new JavaScriptSerializer{MaxJsonLength=int.MaxValue};
 internal Build build;internal BuildState state=new BuildState();internal HashSet<int> checkedBlocks=new HashSet<int>();HashSet<int> savedDone=new HashSet<int>();readonly Stack<HashSet<int>> undoSteps=new Stack<HashSet<int>>(),redoSteps=new Stack<HashSet<int>>();string stateFile;

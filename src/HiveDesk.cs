@@ -8,14 +8,14 @@ using System.Threading.Tasks;
 using System.Windows.Forms;
 
 internal partial class Desk : Form{
-private sealed partial class bh{
+private sealed partial class HytaleMatchList{
 /// <summary>
 /// Each item holds a palette index. The name drops the state suffix and the "minecraft:" prefix,
 /// and underscores become spaces. A block with no icon falls back to a rendered image.
 /// </summary>
-public void DrawMatch(object s,DrawItemEventArgs e){if(e.Index<0)return;int index=(int)list.Items[e.Index];HytaleMatch match=uz.hytaleMatches[index];MatchConfidence confidence=MatchConfidence.Assess(uz.build.Palette[index],match);using(var fill=new SolidBrush((e.State&DrawItemState.Selected)!=0?Color.FromArgb(32,60,66):StudioTheme.Card))e.Graphics.FillRectangle(fill,e.Bounds);if(match!=null&&match.Block!=null){Bitmap icon=HytaleAssets.IconFor(match.Block)??HytaleAssets.ImageFor(match.Block,2,false);if(icon!=null)e.Graphics.DrawImage(icon,new Rectangle(e.Bounds.X+12,e.Bounds.Y+10,62,62));}int left=e.Bounds.X+88,width=e.Bounds.Width-104;string name=uz.build.Palette[index].Split('[')[0].Replace("minecraft:","").Replace('_',' ');TextRenderer.DrawText(e.Graphics,name+"  →  "+(match!=null&&match.Block!=null?match.Block.Name:"Choose a block"),uz.Font,new Rectangle(left,e.Bounds.Y+11,width,25),StudioTheme.Text,TextFormatFlags.EndEllipsis);TextRenderer.DrawText(e.Graphics,confidence.Label,uz.Font,new Rectangle(left,e.Bounds.Y+43,width,26),confidence.Color,TextFormatFlags.EndEllipsis);}
-public void ShowMatchDetail(object s,EventArgs e){if(list.SelectedIndex<0)return;int index=(int)list.SelectedItem;detail.Text=MatchConfidence.Assess(uz.build.Palette[index],uz.hytaleMatches[index]).Detail;}
-public void ChooseMatch(object s,EventArgs e){if(list.SelectedIndex<0)return;uz.ChooseHytaleBlock((int)list.SelectedItem);populate();}
+public void DrawMatch(object s,DrawItemEventArgs e){if(e.Index<0)return;int index=(int)list.Items[e.Index];HytaleMatch match=desk.hytaleMatches[index];MatchConfidence confidence=MatchConfidence.Assess(desk.build.Palette[index],match);using(var fill=new SolidBrush((e.State&DrawItemState.Selected)!=0?Color.FromArgb(32,60,66):StudioTheme.Card))e.Graphics.FillRectangle(fill,e.Bounds);if(match!=null&&match.Block!=null){Bitmap icon=HytaleAssets.IconFor(match.Block)??HytaleAssets.ImageFor(match.Block,2,false);if(icon!=null)e.Graphics.DrawImage(icon,new Rectangle(e.Bounds.X+12,e.Bounds.Y+10,62,62));}int left=e.Bounds.X+88,width=e.Bounds.Width-104;string name=desk.build.Palette[index].Split('[')[0].Replace("minecraft:","").Replace('_',' ');TextRenderer.DrawText(e.Graphics,name+"  →  "+(match!=null&&match.Block!=null?match.Block.Name:"Choose a block"),desk.Font,new Rectangle(left,e.Bounds.Y+11,width,25),StudioTheme.Text,TextFormatFlags.EndEllipsis);TextRenderer.DrawText(e.Graphics,confidence.Label,desk.Font,new Rectangle(left,e.Bounds.Y+43,width,26),confidence.Color,TextFormatFlags.EndEllipsis);}
+public void ShowMatchDetail(object s,EventArgs e){if(list.SelectedIndex<0)return;int index=(int)list.SelectedItem;detail.Text=MatchConfidence.Assess(desk.build.Palette[index],desk.hytaleMatches[index]).Detail;}
+public void ChooseMatch(object s,EventArgs e){if(list.SelectedIndex<0)return;desk.ChooseHytaleBlock((int)list.SelectedItem);populate();}
 }
 
 private sealed class HeaderLayout{public Desk desk;public Control header;public void PlaceNotice(object s,EventArgs e)=>desk.updateNotice.Left=header.Width-535;}
