@@ -10,7 +10,7 @@ internal class StudioComboBox : ComboBox
         // arrow and border are drawn over the stock ones.
         if (m.Msg != 0xF || !IsHandleCreated) return;
         using (var g = Graphics.FromHwnd(Handle))
-        using (var fill = new SolidBrush(Color.FromArgb(32, 42, 53)))
+        using (var fill = new SolidBrush(StudioTheme.Card))
         {
             // Covers the stock arrow with a 22-pixel strip inside the 1-pixel border.
             g.FillRectangle(fill, Width - 23, 1, 22, Height - 2);
