@@ -225,14 +225,14 @@ private sealed class ToolGroups{public ToolHelp hints;public ToolForm window;pub
 /// Old buttons are removed and disposed before rebuilding. Tools that need a build are disabled
 /// when none is loaded.
 /// </summary>
-public void Show(string group){foreach(Control old in list.Controls.Cast<Control>().ToArray()){list.Controls.Remove(old);old.Dispose();}foreach(StudioButton tab in tabs.Controls){tab.Primary=tab.Text==group;tab.Invalidate();}foreach(ToolChoice choice in tools.choices.Where(c=>c.Group==group)){ToolChoice item=choice;var button=new StudioButton{Text=item.Title,Width=480,Height=39,Margin=new Padding(0,0,0,5),Enabled=!item.NeedsBuild||tools.desk.build!=null};hints.help.SetToolTip(button,item.Description);button.AccessibleDescription=item.Description;button.Click+=(s,e)=>{tools.selected=item.Run;window.form.DialogResult=DialogResult.OK;};list.Controls.Add(button);}}
+public void Show(string group){foreach(Control old in list.Controls.Cast<Control>().ToArray()){list.Controls.Remove(old);old.Dispose();}foreach(StudioButton tab in tabs.Controls){tab.Primary=tab.Text==group;tab.Invalidate();}foreach(ToolChoice item in tools.choices.Where(c=>c.Group==group)){var button=new StudioButton{Text=item.Title,Width=480,Height=39,Margin=new Padding(0,0,0,5),Enabled=!item.NeedsBuild||tools.desk.build!=null};hints.help.SetToolTip(button,item.Description);button.AccessibleDescription=item.Description;button.Click+=(s,e)=>{tools.selected=item.Run;window.form.DialogResult=DialogResult.OK;};list.Controls.Add(button);}}
 }
 
 private sealed class ToolGroupTab{public ToolGroups groups;public string group;public void Click(object s,EventArgs e)=>groups.populate(group);}
 
 private sealed class StartGuide{public StudioDialog guide;public Desk desk;
-public void OpenClicked(object s,EventArgs e){guide.Close();desk.Guard(new Action(desk.Open));}
-public void ConnectClicked(object s,EventArgs e){guide.Close();desk.Guard(new Action(ConnectAssets));}
+public void OpenClicked(object s,EventArgs e){guide.Close();desk.Guard(desk.Open);}
+public void ConnectClicked(object s,EventArgs e){guide.Close();desk.Guard(ConnectAssets);}
 public void CloseClicked(object s,EventArgs e)=>guide.Close();
 void ConnectAssets()=>desk.ConnectHytaleAssets();
 }
