@@ -30,4 +30,4 @@ void OnDelayTick(object s,EventArgs e){delay.Stop();if(current!=null&&!string.Is
 /// One edge runs from (X1,Z1) to (X2,Z2); the constructor keeps the order it is given.
 /// </summary>
 struct ConnectedEdge{public int X1,Z1,X2,Z2;
-public ConnectedEdge(int x,int z,int xx,int zz){X1=x;Z1=z;X2=xx;Z2=zz;}}
+public ConnectedEdge(int x1,int z1,int x2,int z2){X1=x1;Z1=z1;X2=x2;Z2=z2;}}
